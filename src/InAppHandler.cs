@@ -11,6 +11,7 @@ public class InAppHandler : MonoBehaviour
     public static string packageId = string.Empty;
     private static bool initialized = false;
     public static bool areAdsDisabled = false;
+    public string verifyUrl = "http://203.0.113.10/inapp/index.php/api/inapp/verify";
     private HUDScript mHud = null;
     public static event Action<bool> AdStatusRecieved;
     public static event Action<int> CashPurchased;
@@ -125,7 +126,7 @@ public class InAppHandler : MonoBehaviour
         Hashtable Headers = new Hashtable();
         Headers.Add("Content-Type", "application/json");
         UTF8Encoding enc = new UTF8Encoding();
-		WWW www = new WWW ("http://203.0.113.10/inapp/index.php/api/inapp/verify", enc.GetBytes(jsonString),Headers);
+		WWW www = new WWW (verifyUrl, enc.GetBytes(jsonString),Headers);
 		StartCoroutine(WaitForRequest(www));
         return www;
     }
