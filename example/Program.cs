@@ -7,7 +7,7 @@ using UnityEngine;
 public class StoreScene
 {
     // Loads the Store scene, as its scene file would set it up, with the receipts posted to verifyUrl.
-    public static InAppScreenHandler build(string verifyUrl)
+    public static void build(string verifyUrl)
     {
         Application.LoadLevel("Store");
         GameObject handlerObject = GameObject.Find("InAppHandler");
@@ -43,7 +43,6 @@ public class StoreScene
             handlerObject.SendMessage("Start");
         }
         store.gameObject.SendMessage("Start");
-        return store;
     }
 
     static void setField(object target, string name, object value)
